@@ -20,7 +20,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagementRuleEngine.AppSe
     {
         private readonly ITraceLogger _traceLogger;
 
-        private readonly string PredefinedCalibrationRuleNotificationStrategiesDirectoryName = "AssetPerformanceManagementRuleEngine\\EmailTemplates";
+        private readonly string PredefinedCalibrationRuleNotificationStrategiesDirectoryName = Path.Combine("AssetPerformanceManagementRuleEngine", "EmailTemplates");
 
         public FileSystemPredefinedNotificationStrategiesProvider(ITraceLogger traceLogger)
         {

@@ -1,4 +1,5 @@
 using NationalInstruments.Skyline.MessageBus;
+using NationalInstruments.Skyline.MessageBus.Interfaces;
 using NationalInstruments.Skyline.SkylineUtilities.WebServices;
 
 using System.CodeDom.Compiler;
@@ -22,7 +23,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagementRuleEngine.Http
 		/// <param name="workSubscriber">exclusive work subscription for this protocol stack</param>
 		/// <param name="instanceSubscriber">a non-stealing instance queue subscription specific to this particular websocket</param>
 		/// <param name="target">where to send the work</param>
-		public AssetPerformanceManagementRuleEngineHttpHandler(MessageService messageService, MessageSubscriber workSubscriber, MessageSubscriber instanceSubscriber, IAssetPerformanceManagementRuleEngineWebService target)
+		public AssetPerformanceManagementRuleEngineHttpHandler(MessageService messageService, IMessageSubscriber workSubscriber, IMessageSubscriber instanceSubscriber, IAssetPerformanceManagementRuleEngineWebService target)
 			: base(messageService, workSubscriber, instanceSubscriber, target)
 		{}
 	}

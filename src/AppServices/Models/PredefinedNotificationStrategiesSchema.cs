@@ -11,10 +11,9 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagementRuleEngine.AppSe
         public NotificationStrategy NotificationStrategy { get; set; }
 
         /// <summary>
-        /// This is an expression-bodied getter, so every access builds a new instance, and changing
-        /// one result never affects another.
+        /// One shared instance, so that a parsed schema can be compared with it by reference.
         /// </summary>
-        public static PredefinedNotificationStrategiesSchema NullPredefinedNotificationStrategiesSchema =>
+        public static PredefinedNotificationStrategiesSchema NullPredefinedNotificationStrategiesSchema { get; } =
             new PredefinedNotificationStrategiesSchema()
             {
                 NotificationStrategy = new NotificationStrategy

@@ -33,6 +33,9 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagementRuleEngine.Infra
         {
             return new MapperConfiguration(cfg =>
             {
+                // No map reads a source method; this also keeps AutoMapper 10 from binding the generic
+                // Enumerable methods that newer .NET adds, which it cannot close over these types.
+                cfg.ShouldMapMethod = method => false;
                 cfg.CreateMap<Persistence.Model.CalibrationRuleEntry, CalibrationRuleDomainModel>();
                 cfg.CreateMap<CalibrationRuleDomainModel, Persistence.Model.CalibrationRuleEntry>();
                 cfg.CreateMap<Persistence.Model.CalibrationSeverityEntry, CalibrationSeverityDomainModel>();

@@ -13,6 +13,11 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagementRuleEngine.Infra
         /// <summary>
         /// The clear state.
         /// </summary>
-        Clear
+        Clear,
+
+        /// <summary>
+        /// The updated state.
+        /// </summary>
+        Updated
     }
 }
