@@ -13,6 +13,11 @@ namespace NationalInstruments.Skyline.ServiceHost
 {
     public sealed class Host : IDisposable
     {
+        /// <summary>
+        /// The plug-in file beside the host that holds the services.
+        /// </summary>
+        private const string PluginFile = "AssetPerformanceManagementRuleEngine.dll";
+
         private readonly List<IDisposable> _parts = new List<IDisposable>();
 
         private Host()
@@ -44,7 +49,7 @@ namespace NationalInstruments.Skyline.ServiceHost
                     host._parts.Add(new WebServer(messageService, port, assets, alarms));
                 }
 
-                var container = new CompositionContainer(new DirectoryCatalog(AppContext.BaseDirectory));
+                var container = new CompositionContainer(new DirectoryCatalog(AppContext.BaseDirectory, PluginFile));
                 container.ComposeExportedValue(host.ShutdownEvent);
                 var export = container.GetExports<ManagedServiceBase, IDictionary<string, object>>()
                     .FirstOrDefault(e => e.Metadata.TryGetValue("Option", out var value) && Equals(value, option))
