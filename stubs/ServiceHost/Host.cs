@@ -31,8 +31,8 @@ namespace NationalInstruments.Skyline.ServiceHost
         public TimerService Timer { get; private set; }
 
         /// <summary>
-        /// Starts the peers, the web server when a port is given, then the service whose export has
-        /// the option. Throws InvalidOperationException when no export has it or the service refuses.
+        /// Starts the peers, then the service whose export has the option, then the web server when a
+        /// port is given. Throws InvalidOperationException when no export has it or the service refuses.
         /// </summary>
         public static Host Start(string option, int port, string assetsFile)
         {
@@ -44,11 +44,6 @@ namespace NationalInstruments.Skyline.ServiceHost
                 var alarms = new AlarmService(messageService);
                 host.Timer = new TimerService(messageService);
                 host._parts.AddRange(new IDisposable[] { new NotificationService(messageService), assets, alarms, host.Timer });
-                if (port > 0)
-                {
-                    host._parts.Add(new WebServer(messageService, port, assets, alarms));
-                }
-
                 var container = new CompositionContainer(new DirectoryCatalog(AppContext.BaseDirectory, PluginFile));
                 container.ComposeExportedValue(host.ShutdownEvent);
                 var export = container.GetExports<ManagedServiceBase, IDictionary<string, object>>()
@@ -58,6 +53,11 @@ namespace NationalInstruments.Skyline.ServiceHost
                 if (host.Service.StartupError != null)
                 {
                     throw new InvalidOperationException($"The service did not start: {host.Service.StartupError}");
+                }
+
+                if (port > 0)
+                {
+                    host._parts.Add(new WebServer(messageService, port, assets, alarms));
                 }
 
                 return host;

@@ -13,12 +13,14 @@ using NationalInstruments.Skyline.SkylineMessageLibrary.AssetPerformanceManageme
 using NationalInstruments.Skyline.SkylineMessageLibrary.AssetPerformanceManagementMessages;
 using NationalInstruments.Skyline.SkylineMessageLibrary.NotificationMessages;
 using NationalInstruments.Skyline.SkylineMessageLibrary.TimerMessages;
+using NationalInstruments.Skyline.SkylineUtilities;
 using Newtonsoft.Json;
 
 namespace NationalInstruments.Skyline.ServiceHost
 {
     /// <summary>
-    /// Creates address groups, message templates and strategies with new ids and keeps them.
+    /// Creates address groups, message templates and strategies with new ids and keeps them in
+    /// notifications.json in the configuration directory, which it reads again when it starts.
     /// </summary>
     public sealed class NotificationService : IDisposable
     {
@@ -27,13 +29,13 @@ namespace NationalInstruments.Skyline.ServiceHost
 
         private readonly MessageService _messageService;
         private readonly MessageSubscriber _subscriber = new MessageSubscriber("Notification");
-        private readonly ConcurrentDictionary<string, AddressGroup> _addressGroups = new ConcurrentDictionary<string, AddressGroup>();
-        private readonly ConcurrentDictionary<string, MessageTemplate> _messageTemplates = new ConcurrentDictionary<string, MessageTemplate>();
-        private readonly ConcurrentDictionary<string, NotificationStrategy> _strategies = new ConcurrentDictionary<string, NotificationStrategy>();
+        private readonly string _file = Path.Combine(SkylinePathConstants.ConfigurationDirectory, "notifications.json");
+        private readonly Kept _kept;
 
         public NotificationService(MessageService messageService)
         {
             _messageService = messageService;
+            _kept = File.Exists(_file) ? (Kept)Serialization.Deserialize(File.ReadAllText(_file), typeof(Kept)) : new Kept();
             _subscriber.RegisterCallback(typeof(NotificationCreateAddressGroupRequest), CreateAddressGroup);
             _subscriber.RegisterCallback(typeof(NotificationCreateMessageTemplateRequest), CreateMessageTemplate);
             _subscriber.RegisterCallback(typeof(NotificationCreateNotificationStrategyRequest), CreateStrategy);
@@ -42,11 +44,14 @@ namespace NationalInstruments.Skyline.ServiceHost
 
         private static string NewId() => Guid.NewGuid().ToString("N");
 
+        private void Save() => File.WriteAllText(_file, Serialization.Serialize(_kept));
+
         private void CreateAddressGroup(GenericMessage message)
         {
             var addressGroup = message.To<NotificationCreateAddressGroupRequest>().AddressGroup;
             addressGroup.Id = NewId();
-            _addressGroups[addressGroup.Id] = addressGroup;
+            _kept.AddressGroups[addressGroup.Id] = addressGroup;
+            Save();
             _messageService.Reply(message, new NotificationCreateAddressGroupResponse { AddressGroup = addressGroup });
         }
 
@@ -54,7 +59,8 @@ namespace NationalInstruments.Skyline.ServiceHost
         {
             var messageTemplate = message.To<NotificationCreateMessageTemplateRequest>().MessageTemplate;
             messageTemplate.Id = NewId();
-            _messageTemplates[messageTemplate.Id] = messageTemplate;
+            _kept.MessageTemplates[messageTemplate.Id] = messageTemplate;
+            Save();
             _messageService.Reply(message, new NotificationCreateMessageTemplateResponse { MessageTemplate = messageTemplate });
         }
 
@@ -62,14 +68,15 @@ namespace NationalInstruments.Skyline.ServiceHost
         {
             var strategy = message.To<NotificationCreateNotificationStrategyRequest>().NotificationStrategy;
             strategy.Id = NewId();
-            _strategies[strategy.Id] = strategy;
+            _kept.Strategies[strategy.Id] = strategy;
+            Save();
             _messageService.Reply(message, new NotificationCreateNotificationStrategyResponse { NotificationStrategy = strategy });
         }
 
         private void GetStrategy(GenericMessage message)
         {
             var request = message.To<NotificationGetNotificationStrategyRequest>();
-            if (!_strategies.TryGetValue(request.Id ?? string.Empty, out var strategy))
+            if (!_kept.Strategies.TryGetValue(request.Id ?? string.Empty, out var strategy))
             {
                 _messageService.ReplyWithError(message, new Error(StrategyNotFound, request.Id));
                 return;
@@ -80,8 +87,8 @@ namespace NationalInstruments.Skyline.ServiceHost
                 AddressGroupId = configuration.AddressGroupId,
                 MessageTemplateId = configuration.MessageTemplateId,
                 IsExpanded = configuration.IsExpanded,
-                AddressGroup = request.Expand ? _addressGroups.GetValueOrDefault(configuration.AddressGroupId ?? string.Empty) : null,
-                MessageTemplate = request.Expand ? _messageTemplates.GetValueOrDefault(configuration.MessageTemplateId ?? string.Empty) : null
+                AddressGroup = request.Expand ? _kept.AddressGroups.GetValueOrDefault(configuration.AddressGroupId ?? string.Empty) : null,
+                MessageTemplate = request.Expand ? _kept.MessageTemplates.GetValueOrDefault(configuration.MessageTemplateId ?? string.Empty) : null
             }).ToList();
             _messageService.Reply(message, new NotificationGetNotificationStrategyResponse
             {
@@ -97,6 +104,15 @@ namespace NationalInstruments.Skyline.ServiceHost
         }
 
         public void Dispose() => _subscriber.Dispose();
+
+        private sealed class Kept
+        {
+            public Dictionary<string, AddressGroup> AddressGroups { get; set; } = new Dictionary<string, AddressGroup>();
+
+            public Dictionary<string, MessageTemplate> MessageTemplates { get; set; } = new Dictionary<string, MessageTemplate>();
+
+            public Dictionary<string, NotificationStrategy> Strategies { get; set; } = new Dictionary<string, NotificationStrategy>();
+        }
     }
 
     /// <summary>

@@ -15,15 +15,18 @@ namespace AssetPerformanceManagementRuleEngine.Tests
                 new MongoDataContext(new ConnectionSettings { DataDirectory = Path.Combine(run.Directory, "data") }), "calibrationRule");
 
         [Fact]
-        public void GoesLiveWithTheShippedConfigurationAndKeepsTheDefaultRuleAcrossARestart()
+        public void GoesLiveWithTheShippedConfigurationAndKeepsTheDefaultRuleAndItsStrategiesAcrossARestart()
         {
             using var run = new ServiceRun().Start();
+            var strategyIds = Assert.Single(StoredRules(run).GetAll()).SeverityLevels.SelectMany(level => level.NotificationStrategyIds).ToList();
             run.Host.Dispose();
             run.Start();
 
             var rule = Assert.Single(StoredRules(run).GetAll());
             Assert.Equal("5bed3ac3174ae37ba4b360a3", rule.Id);
             Assert.Equal(new[] { "Past", "Approaching" }, rule.SeverityLevels.Select(level => level.Name));
+            Assert.Equal(2, strategyIds.Distinct().Count());
+            Assert.Equal(strategyIds, rule.SeverityLevels.SelectMany(level => level.NotificationStrategyIds));
         }
 
         [Fact]
