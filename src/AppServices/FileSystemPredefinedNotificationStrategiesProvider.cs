@@ -31,14 +31,24 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagementRuleEngine.AppSe
         {
             var notificationStrategies = new List<NotificationStrategy>();
 
-            // One try around the whole loop: a directory, IO or JSON error on any file stops
-            // processing, and only the strategies gathered so far are returned.
+            // One try around the whole loop: a directory or IO error stops processing, and only
+            // the strategies gathered so far are returned. A JSON error skips only its own file.
             try
             {
                 foreach (var notificationFilePath in GetNotificationFilePaths())
                 {
                     var fileContent = ReadFromFile(notificationFilePath);
-                    var schema = ParseNotificationStrategy(fileContent);
+                    PredefinedNotificationStrategiesSchema schema;
+                    try
+                    {
+                        schema = ParseNotificationStrategy(fileContent);
+                    }
+                    catch (JsonException deserializationError)
+                    {
+                        LoggerHelper.LogExceptionWithErrorCode(_traceLogger, deserializationError, AssetPerformanceManagementRuleEngineServiceErrorCodes.NotificationStrategyFileDeserializationFailed);
+                        continue;
+                    }
+
                     // Empty, unreadable or JSON "null" files all map to the null schema, so they
                     // are logged and skipped rather than stopping the loop.
                     if (schema == PredefinedNotificationStrategiesSchema.NullPredefinedNotificationStrategiesSchema)
@@ -57,10 +67,6 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagementRuleEngine.AppSe
             catch (IOException exception)
             {
                 LoggerHelper.LogExceptionWithErrorCode(_traceLogger, exception, AssetPerformanceManagementRuleEngineServiceErrorCodes.NotificationStrategyFileReadError);
-            }
-            catch (JsonException deserializationError)
-            {
-                LoggerHelper.LogExceptionWithErrorCode(_traceLogger, deserializationError, AssetPerformanceManagementRuleEngineServiceErrorCodes.NotificationStrategyFileDeserializationFailed);
             }
 
             return notificationStrategies;

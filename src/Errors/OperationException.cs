@@ -69,6 +69,8 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagementRuleEngine.Error
         /// <param name="context">Specified streaming context</param>
         protected OperationException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
+            Error = (ErrorCode)info.GetValue(nameof(Error), typeof(ErrorCode));
+            Args = (string[])info.GetValue(nameof(Args), typeof(string[]));
         }
 
         /// <summary>
@@ -102,10 +104,10 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagementRuleEngine.Error
                 throw new ArgumentNullException(nameof(info));
             }
 
-            // Only Error is written; Args and AggregateException are not serialized, and the
-            // serialization constructor does not read Error back, so all three are missing after
-            // deserialization.
+            // Error and Args are written and read back by the serialization constructor;
+            // AggregateException is not serialized, so it is missing after deserialization.
             info.AddValue(nameof(Error), Error);
+            info.AddValue(nameof(Args), Args);
             base.GetObjectData(info, context);
         }
     }

@@ -113,9 +113,9 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagementRuleEngine.Infra
             // The lookup receives only format-valid identifiers and returns the ones that exist.
             _validatedIdentifiers.FoundIdentifiers = _getFoundIdentifiers(_validatedIdentifiers.ValidIdentifiers);
 
-            // Except removes duplicates, so an unknown identifier given twice is reported once;
-            // the equal-count checks below can then fail to fire.
-            _validatedIdentifiers.NotFoundIdentifiers = _validatedIdentifiers.ValidIdentifiers.Except(_validatedIdentifiers.FoundIdentifiers).ToList();
+            // Duplicates are kept, so an unknown identifier given twice is reported twice and the
+            // equal-count checks below still see one exception per failed identifier.
+            _validatedIdentifiers.NotFoundIdentifiers = _validatedIdentifiers.ValidIdentifiers.Where(identifier => !_validatedIdentifiers.FoundIdentifiers.Contains(identifier)).ToList();
             _validatedIdentifiers.Exceptions.AddRange(BuildAndLogExceptionsWithErrorCodeForIdentifiers(_validatedIdentifiers.NotFoundIdentifiers, _identifierNotFoundErrorCode));
         }
 
@@ -136,8 +136,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagementRuleEngine.Infra
 
         private bool EachIdentifierHasError()
         {
-            // Relies on one exception per failed identifier; duplicates in the input can break
-            // that one-to-one count.
+            // Relies on one exception per failed identifier, duplicates included.
             return _validatedIdentifiers.Exceptions.Count == _validatedIdentifiers.AllIdentifiers.Count();
         }
 
