@@ -50,7 +50,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagementRuleEngine.AppSe
             {
                 // The default rule always uses this fixed identifier. If it is changed, the
                 // existing default rule is no longer found and a second default is created.
-                var defaultCalibrationRule = _calibrationRuleDataStore.GetByIdentifier("5bed3ac3174ae37ba4b360a3");
+                var defaultCalibrationRule = _calibrationRuleDataStore.GetByIdentifier(DefaultCalibrationRuleConstants.DefaultRuleId);
                 if (defaultCalibrationRule == null)
                 {
                     CreateDefaultCalibrationRuleWithDefaultNotificationStrategies();

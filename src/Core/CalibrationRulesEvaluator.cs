@@ -1,4 +1,5 @@
 using NationalInstruments.Skyline.AssetPerformanceManagementRuleEngine.Core.Model;
+using NationalInstruments.Skyline.AssetPerformanceManagementRuleEngine.Infrastructure;
 using NationalInstruments.Skyline.AssetPerformanceManagementRuleEngine.Infrastructure.Model;
 
 using System;
@@ -62,8 +63,8 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagementRuleEngine.Core
         /// </summary>
         private static bool ShouldCreateAlarm(AssetDomainModel asset, CalibrationSeverityDomainModel severityLevel, string calibrationRuleId)
         {
-            // For the fixed rule id below, only severity level 2 ignores the day threshold and
-            // follows the asset's calibration status instead.
+            // For the default rule, only its approaching severity level ignores the day threshold
+            // and follows the asset's calibration status instead.
             if (IsDefaultApproachingCalibrationRule(asset, severityLevel, calibrationRuleId, out var shouldCreateAlarm))
             {
                 return shouldCreateAlarm;
@@ -89,7 +90,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagementRuleEngine.Core
         private static bool IsDefaultApproachingCalibrationRule(AssetDomainModel asset, CalibrationSeverityDomainModel severityLevel, string calibrationRuleId, out bool shouldCreateAlarm)
         {
             // Future default rule ids belong here
-            if ((calibrationRuleId == "5bed3ac3174ae37ba4b360a3") && (severityLevel.SeverityLevel == 2))
+            if ((calibrationRuleId == DefaultCalibrationRuleConstants.DefaultRuleId) && (severityLevel.SeverityLevel == DefaultCalibrationRuleConstants.ApproachingCalibrationSeverityLevel))
             {
                 shouldCreateAlarm = (asset.CalibrationStatus == CalibrationStatus.ApproachingRecommendedDueDate);
                 return true;
