@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using NationalInstruments.Internal;
 using NationalInstruments.Skyline.AssetPerformanceManagementRuleEngine.AppServices;
 using NationalInstruments.Skyline.AssetPerformanceManagementRuleEngine.AppServices.Models;
 using NationalInstruments.Skyline.AssetPerformanceManagementRuleEngine.Errors;
@@ -130,7 +131,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagementRuleEngine.Http
         {
             return new RootEndpointResponse()
             {
-                Version = "18.5.0.55240",
+                Version = NIAssemblyInfo.FileVersion,
                 V1 = new V1Operations(request.Data.Privileges)
             };
         }
