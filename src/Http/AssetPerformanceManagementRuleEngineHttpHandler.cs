@@ -9,7 +9,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagementRuleEngine.Http
 {
     /// <summary>
     /// WebSocket protocol bridge for the generated AssetPerformanceManagementRuleEngine service stub.
-    /// This class contains methods that are called from the multi-threaded websocket connections to the ARQP message queue.
+    /// This class contains methods that are called from the multi-threaded websocket connections to the AMQP message queue.
     ///
     /// Modifying this file is dangerous: Your changes will be undone next time it is generated.  Take care!
     /// </summary>

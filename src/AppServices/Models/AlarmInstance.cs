@@ -86,12 +86,12 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagementRuleEngine.AppSe
             {
                 // Placeholders are filled from the alarm properties, so the template can use any
                 // key set in InitializeProperties.
-                return SkylineUtilities.RegexUtility.ExpandTemplatedString(
+                return RegexUtility.ExpandTemplatedString(
                 CalibrationRuleConstants.CalibrationAlarmInstanceOverdueConditionMessage,
                 _alarmInstanceProperties);
             }
 
-            return SkylineUtilities.RegexUtility.ExpandTemplatedString(
+            return RegexUtility.ExpandTemplatedString(
                 CalibrationRuleConstants.CalibrationAlarmInstanceConditionMessage,
                 _alarmInstanceProperties);
         }

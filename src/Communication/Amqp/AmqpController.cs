@@ -65,7 +65,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagementRuleEngine.Commu
         private void RegisterCallbacks()
         {
             _amqpServiceCommunicator.RegisterInstanceCallbackForMessage(typeof(TimerCallbackResponseRoutedMessage), HandleTimerLapped);
-            _amqpServiceCommunicator.RegisterInstanceCallbackForMessage(typeof(Skyline.SkylineMessageLibrary.AssetPerformanceManagementMessages.AssetPerformanceManagementCalibrationPolicyUpdatedBroadcast), HandleCalibrationPolicyUpdated);
+            _amqpServiceCommunicator.RegisterInstanceCallbackForMessage(typeof(AssetPerformanceManagementCalibrationPolicyUpdatedBroadcast), HandleCalibrationPolicyUpdated);
             _amqpServiceCommunicator.RegisterInstanceCallbackForMessage(typeof(AlarmInstanceCreateOrUpdateResponse), HandleAlarmInstanceCreateOrUpdateResponse);
         }
 
@@ -186,7 +186,7 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagementRuleEngine.Commu
             {
                 var alarmTransition = CreateAlarmTransition(alarm);
 
-                var  request = new AlarmInstanceCreateOrUpdateRequest(
+                var request = new AlarmInstanceCreateOrUpdateRequest(
                     alarmTransition, 
                     alarm.AlarmIdentifier, 
                     "AssetPerformanceManagementRuleEngine", alarm.NotificationStrategyIds,
