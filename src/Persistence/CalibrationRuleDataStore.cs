@@ -89,9 +89,9 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagementRuleEngine.Persi
         {
             try
             {
-                var getRuleByIdExpression = GetRulesWithIdsExpression(ruleIds);
-                var ruleEntity = _provider.Get(getRuleByIdExpression);
-                return _mappingCoordinator.Map<CalibrationRuleEntry, CalibrationRuleDomainModel>(ruleEntity);
+                var getRulesByIdsExpression = GetRulesWithIdsExpression(ruleIds);
+                var ruleEntities = _provider.Get(getRulesByIdsExpression);
+                return _mappingCoordinator.Map<CalibrationRuleEntry, CalibrationRuleDomainModel>(ruleEntities);
             }
             catch (FormatException e)
             {
