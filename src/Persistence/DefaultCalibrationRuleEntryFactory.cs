@@ -110,10 +110,10 @@ namespace NationalInstruments.Skyline.AssetPerformanceManagementRuleEngine.Persi
             };
         }
 
-        private static CalibrationSeverityEntry CreateApproachingCalibrationSeverityLevel(IDictionary<string, string> notificationStrategyIds)
+        private static CalibrationSeverityEntry CreateApproachingCalibrationSeverityLevel(IDictionary<string, string> severityLevelToNotificationStrategyMap)
         {
             var approachingCalibrationSeverityLevelName = CalibrationRuleConstants.ApproachingCalibrationSeverityLevelName;
-            var notificationStrategyIdForApproachingCalibration = GetNotificationStrategyIdentifierForSeverityLevelName(notificationStrategyIds, approachingCalibrationSeverityLevelName);
+            var notificationStrategyIdForApproachingCalibration = GetNotificationStrategyIdentifierForSeverityLevelName(severityLevelToNotificationStrategyMap, approachingCalibrationSeverityLevelName);
             return CreateSeverityLevel(
                 approachingCalibrationSeverityLevelName,
                 WarnSeverityLevelValue,
